@@ -10,9 +10,10 @@ namespace Converter
         {
             Console.Out.WriteLine("Getting files to process...");
             String[] files = Directory.GetFiles(".", "*.png");
+            Array.Sort(files);
             int gifFrame = 0;
-            // Files are paired in the order GetFiles returns them, which the framework does not
-            // guarantee. With an odd count, the last file is left unprocessed.
+            // Files are sorted, so they are paired in name order: an image, then its mask.
+            // With an odd count, the last file is left unprocessed.
             for (int i = 0; i < files.Length - 1; i += 2)
             {
                 files[i] = files[i].Replace(".\\", "");
@@ -24,7 +25,7 @@ namespace Converter
                 startInfo.UseShellExecute = false;
                 startInfo.WorkingDirectory = Directory.GetCurrentDirectory();
                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                startInfo.FileName = @"C:\Windows\System32\cmd.exe";
+                startInfo.FileName = Environment.GetEnvironmentVariable("ComSpec") ?? @"C:\Windows\System32\cmd.exe";
                 startInfo.Verb = "runas";
                 startInfo.RedirectStandardError = true;
                 startInfo.RedirectStandardOutput = true;
