@@ -33,10 +33,14 @@ namespace Converter
                 // New frames are not in the list already read, so this run never picks them up.
                 startInfo.Arguments = "/C convert \"" + files[i] + "\" \"" + files[i + 1] + "\" -alpha Off -compose CopyOpacity -composite " + gifFrame.ToString().PadLeft(4, '0') + ".png";
                 Process p = Process.Start(startInfo);
+                // Both pipes are drained before the wait, so a full pipe cannot stall the child.
+                p.BeginOutputReadLine();
+                string error = p.StandardError.ReadToEnd();
                 p.WaitForExit();
+                p.Dispose();
 
                 // Any output on standard error counts as failure, even if the frame was written.
-                if (p.StandardError.EndOfStream == true)
+                if (error.Length == 0)
                 {
                     Console.Out.WriteLine("Done. Moving image and mask to done...");
                     Directory.CreateDirectory(@".\done");

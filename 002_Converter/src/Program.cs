@@ -33,11 +33,11 @@ namespace Converter
                 imageStreamSource, System.Windows.Media.Imaging.BitmapCreateOptions.PreservePixelFormat,
                 System.Windows.Media.Imaging.BitmapCacheOption.Default);
 
-                Console.Out.Write(fileNames[i] + ": " + decoder.Frames[0].Width + "x" + decoder.Frames[0].Height + "... ");
+                Console.Out.Write(fileNames[i] + ": " + decoder.Frames[0].PixelWidth + "x" + decoder.Frames[0].PixelHeight + "... ");
 
                 // Either side at or below the limit is enough to remove the picture; with 150, a
                 // 300x150 picture is removed.
-                if (decoder.Frames[0].Width <= dim || decoder.Frames[0].Height <= dim)
+                if (decoder.Frames[0].PixelWidth <= dim || decoder.Frames[0].PixelHeight <= dim)
                 {
                     Console.Out.Write(" removed.\n");
                     // The read stream must be closed before deleting, or the open handle keeps the
@@ -48,6 +48,7 @@ namespace Converter
                 else
                 {
                     Console.Out.Write(" kept.\n");
+                    imageStreamSource.Close();
                 }
             }
         }
